@@ -238,7 +238,7 @@ namespace Sce.PlayStation.Core.Audio
 
 	public class Sound
 	{
-		readonly string name;
+		protected readonly string name;
 
 		public Sound(string filename)
 		{
@@ -252,17 +252,13 @@ namespace Sce.PlayStation.Core.Audio
 		}
 	}
 
-	public class Bgm
+	public class Bgm : Sound
 	{
-		readonly string name;
-
-		public Bgm(string filename)
+		public Bgm(string filename) : base(filename)
 		{
-			Device.Read(filename);
-			name = Device.Name(filename);
 		}
 
-		public BgmPlayer CreatePlayer()
+		public new BgmPlayer CreatePlayer()
 		{
 			return new BgmPlayer(name);
 		}

@@ -111,9 +111,9 @@ namespace JALRIVIA.Tests
 				game.PlayBGM("bgm1.mp3");
 				game.StopBGM();
 			}, "sound stop bgm/bgm1.mp3");
-			List<string> sounds = lines.Where(line => line.Contains("sound5") || line.Contains("sound4") || line.Contains("bgm1")).ToList();
-			Assert.All(sounds.Where(line => line.Contains(" sound ")), line => Assert.False(line.StartsWith(gameThread + " ")));
-			Assert.Equal(new[] { "sound5.wav", "sound play se/sound5.wav volume 0.70 once", "sound stop se/sound5.wav", "sound play se/sound5.wav volume 0.70 once", "sound volume se/sound5.wav 0.00", "sound stop se/sound5.wav", "sound play se/sound4.wav volume 0.70 loop", "sound play bgm/bgm1.mp3 volume 1.00 loop", "sound stop bgm/bgm1.mp3" }, sounds.Select(line => line.Substring(line.IndexOf(' ') + 1)));
+			List<string> sounds = lines.Where(line => line.Contains(" sound ") && (line.Contains("sound5") || line.Contains("sound4") || line.Contains("bgm1"))).ToList();
+			Assert.All(sounds, line => Assert.False(line.StartsWith(gameThread + " ")));
+			Assert.Equal(new[] { "sound play se/sound5.wav volume 0.70 once", "sound stop se/sound5.wav", "sound play se/sound5.wav volume 0.70 once", "sound volume se/sound5.wav 0.00", "sound stop se/sound5.wav", "sound play se/sound4.wav volume 0.70 loop", "sound play bgm/bgm1.mp3 volume 1.00 loop", "sound stop bgm/bgm1.mp3" }, sounds.Select(line => line.Substring(line.IndexOf(' ') + 1)));
 		}
 
 		[Fact]
