@@ -56,7 +56,12 @@ namespace Sce.PlayStation.Core
 
 		public static byte[] Read(string path)
 		{
-			return File.ReadAllBytes(path.StartsWith("/Application/") ? Path.Combine(AppContext.BaseDirectory, Name(path)) : path);
+			string file = path.StartsWith("/Application/") ? Path.Combine(AppContext.BaseDirectory, Name(path)) : path;
+			if (File.Exists(file) == false)
+			{
+				throw new FileNotFoundException("No such file on the device", path);
+			}
+			return File.ReadAllBytes(file);
 		}
 
 		public static string Number(float value)
