@@ -60,6 +60,7 @@ namespace JALRIVIA
 		public Dictionary<string, SpriteBase> spriteBaceDictionary;
 		public Dictionary<string, SoundPlayer> SoundDictionary;
         public Dictionary<string, BgmPlayer> MusicDictionary;
+        Bgm bgm;
 
 		public string mp3name;
 
@@ -145,13 +146,13 @@ namespace JALRIVIA
 
 			Image image = new Image(path1 + path );
 			image.Decode();
-			// The same rectangle is cropped three times here, twice for the size and once for the
-			// pixels, so all three must use identical bounds or the pixel buffer will not match
-			// the texture size.
-			Texture2D texture = new Texture2D(image.Crop(new Sce.PlayStation.Core.Imaging.ImageRect( dx, dy, dw, dh)).Size.Width, image.Crop(new Sce.PlayStation.Core.Imaging.ImageRect( dx, dy, dw, dh)).Size.Height,false,Sce.PlayStation.Core.Graphics.PixelFormat.Rgba);
-			texture.SetPixels(0, image.Crop(new Sce.PlayStation.Core.Imaging.ImageRect( dx, dy, dw, dh)).ToBuffer());
-			// The decoded image is released only after its pixels have been copied into the
-			// texture.
+			// The rectangle is cropped once, for both the size and the pixels.
+			Image crop = image.Crop(new Sce.PlayStation.Core.Imaging.ImageRect( dx, dy, dw, dh));
+			Texture2D texture = new Texture2D(crop.Size.Width, crop.Size.Height,false,Sce.PlayStation.Core.Graphics.PixelFormat.Rgba);
+			texture.SetPixels(0, crop.ToBuffer());
+			// The decoded image and its crop are released only after the pixels have been copied
+			// into the texture.
+			crop.Dispose();
 			image.Dispose();
 	
 			TextureInfo info = new TextureInfo(texture);
@@ -283,6 +284,7 @@ namespace JALRIVIA
                 music.Value.Dispose();
             }
             MusicDictionary.Clear();
+            if (bgm != null) bgm.Dispose();
         }
 
         /// <summary>
@@ -290,10 +292,10 @@ namespace JALRIVIA
         /// </summary>
         public void PlayMusic(string path, string name)
         {
-            // Only one music track plays at a time; every earlier player is stopped and disposed
-            // before the new one starts.
+            // Only one music track plays at a time; every earlier player and its music are stopped
+            // and disposed before the new one starts.
             StopAllMusic();
-            Bgm bgm = new Bgm(path);
+            bgm = new Bgm(path);
 
 
             BgmPlayer player = bgm.CreatePlayer();

@@ -555,7 +555,9 @@ namespace JALRIVIA
 									egg_n++;
 									changeNum("e_num", egg_n, 3, num_pic1);
 									PlaySE("sound5.wav",1);
+									FreeImage(l_egg[i].name);
 									l_egg.RemoveAt(i);
+									i--;
 									game_comb++;
 									changeNum("o_num", game_comb, 3, num_pic1);
 									combo_yh=15;
@@ -568,7 +570,9 @@ namespace JALRIVIA
 									egg_n++;
 									changeNum("e_num", egg_n, 3, num_pic1);
 									PlaySE("sound5.wav",1);
+									FreeImage(l_egg[i].name);
 									l_egg.RemoveAt(i);
+									i--;
 									game_comb++;
 									changeNum("o_num", game_comb, 3, num_pic1);
 									combo_yh=15;
@@ -601,7 +605,9 @@ namespace JALRIVIA
 									bad_stick=15;
 								}
 							}
+							FreeImage(l_egg[i].name);
 							l_egg.RemoveAt(i);
+							i--;
 						}
 					}
 
@@ -660,7 +666,11 @@ namespace JALRIVIA
 								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name4],true);
 								spriteBaceDictionary.Remove(l_chicken[i].name4);
 								
+								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name0],true);
+								spriteBaceDictionary.Remove(l_chicken[i].name0);
+								
 								l_chicken.RemoveAt(i);
+								i--;
 
 							}
 							else if (l_chicken[i].x < -200)
@@ -677,7 +687,11 @@ namespace JALRIVIA
 								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name4],true);
 								spriteBaceDictionary.Remove(l_chicken[i].name4);
 								
+								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name0],true);
+								spriteBaceDictionary.Remove(l_chicken[i].name0);
+								
 								l_chicken.RemoveAt(i);
+								i--;
 							}
 						}
 					}
@@ -808,7 +822,7 @@ namespace JALRIVIA
 			{
 				// Starting a game resets every per-round counter and restarts the countdown.
 				// cell_level goes back to 1, so the board is rebuilt for level 1.
-				if (IfInCircle(allpos.X, 544-allpos.Y, 110,448,100)){gameMode=1;PlaySE("sound0.wav",1);game_time=100;game_score=0;chicken_n=0;egg_n=0;bad_n=0;circle_i=-1;cell_level=1;resetLevel();l_egg.Clear();l_chicken.Clear();gameOver=false;game_comb=0;combo_yh=0;new_kg=0;bad_stick=0;timestick3.Reset();game_tt=0;game_max_combo=0;
+				if (IfInCircle(allpos.X, 544-allpos.Y, 110,448,100)){gameMode=1;PlaySE("sound0.wav",1);game_time=100;game_score=0;chicken_n=0;egg_n=0;bad_n=0;circle_i=-1;cell_level=1;resetLevel();foreach (C_Egg egg in l_egg)FreeImage(egg.name);foreach (C_Chicken chicken in l_chicken){FreeImage(chicken.name0);FreeImage(chicken.name1);FreeImage(chicken.name2);FreeImage(chicken.name3);FreeImage(chicken.name4);}l_egg.Clear();l_chicken.Clear();gameOver=false;game_comb=0;combo_yh=0;new_kg=0;bad_stick=0;timestick3.Reset();game_tt=0;game_max_combo=0;
 					changeNum("c_num", chicken_n, 3, num_pic1);
 					changeNum("e_num", egg_n, 3, num_pic1);
 					changeNum("b_num", bad_n, 3, num_pic1);

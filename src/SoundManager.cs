@@ -15,6 +15,7 @@ namespace JALRIVIA.Bace
 		string bgmFolder;
 		Queue<Action> requests;
 		Dictionary<string, SoundPlayer> sounds;
+		Bgm bgm;
 		BgmPlayer music;
 
 		public SoundManager(string seFolder, string bgmFolder)
@@ -77,7 +78,8 @@ namespace JALRIVIA.Bace
 			MusicStop();
 			Request(delegate
 			{
-				music = new Bgm(bgmFolder + name).CreatePlayer();
+				bgm = new Bgm(bgmFolder + name);
+				music = bgm.CreatePlayer();
 				music.Volume = volume / 100.0f;
 				music.Loop = loop;
 				music.Play();
@@ -92,6 +94,7 @@ namespace JALRIVIA.Bace
 				{
 					music.Dispose();
 					music = null;
+					bgm.Dispose();
 				}
 			});
 		}

@@ -241,7 +241,7 @@ namespace Sce.PlayStation.Core.Audio
 		}
 	}
 
-	public class Sound
+	public class Sound : IDisposable
 	{
 		protected readonly string name;
 
@@ -254,6 +254,11 @@ namespace Sce.PlayStation.Core.Audio
 		public SoundPlayer CreatePlayer()
 		{
 			return new SoundPlayer(name);
+		}
+
+		// The file is only checked when it is opened and not held, so there is nothing to release.
+		public void Dispose()
+		{
 		}
 	}
 

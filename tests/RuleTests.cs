@@ -189,6 +189,7 @@ namespace JALRIVIA.Tests
 			Frames(300);
 			Assert.Equal(new[] { 1, 0, 1, 1 }, new[] { game.egg_n, game.game_comb, game.bad_n, game.game_max_combo });
 			Assert.Empty(game.l_egg);
+			Assert.DoesNotContain(game.spriteBaceDictionary.Keys, name => name.StartsWith("l_legg"));
 		}
 
 		[Fact]
