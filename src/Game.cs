@@ -666,8 +666,7 @@ namespace JALRIVIA
 								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name4],true);
 								spriteBaceDictionary.Remove(l_chicken[i].name4);
 								
-								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name0],true);
-								spriteBaceDictionary.Remove(l_chicken[i].name0);
+								FreeImage(l_chicken[i].name0);
 								
 								l_chicken.RemoveAt(i);
 								i--;
@@ -687,8 +686,7 @@ namespace JALRIVIA
 								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name4],true);
 								spriteBaceDictionary.Remove(l_chicken[i].name4);
 								
-								scene.RemoveChild(spriteBaceDictionary[l_chicken[i].name0],true);
-								spriteBaceDictionary.Remove(l_chicken[i].name0);
+								FreeImage(l_chicken[i].name0);
 								
 								l_chicken.RemoveAt(i);
 								i--;
