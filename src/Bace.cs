@@ -89,7 +89,7 @@ namespace JALRIVIA
 			scene.Camera.SetViewFromViewport();
 
 			// Runs UpdateFrame on this node every 1/60 of a second, about 0.0167 s per tick.
-			Scheduler.Instance.Schedule(this, UpdateFrame, 1.0f/(float)GameFrame);
+			Scheduler.Instance.Schedule(this, UpdateFrame, 1.0f/GameFrame);
 
 			timestick = new Sce.PlayStation.HighLevel.GameEngine2D.Base.Timer();
 			timestick2 = new Sce.PlayStation.HighLevel.GameEngine2D.Base.Timer();
@@ -179,7 +179,7 @@ namespace JALRIVIA
             SpriteTile sprite = new SpriteTile(info, new Sce.PlayStation.HighLevel.GameEngine2D.Base.Vector2i(wi, hi));
             // Each tile is the texture size divided by the grid count; a 256x128 texture split 4
             // by 2 gives a 64x64 quad.
-            sprite.Quad.S = info.TextureSizef.Divide(new Vector2((float)wn, (float)hn));
+            sprite.Quad.S = info.TextureSizef.Divide(new Vector2(wn, hn));
             sprite.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.TopLeft);
 
             spriteBaceDictionary.Add(name, sprite );
@@ -191,7 +191,7 @@ namespace JALRIVIA
         {
             TextureInfo info = new TextureInfo(t2d, new Vector2i( wn, hn), TRS.Quad0_1);
             SpriteTile sprite = new SpriteTile(info, new Sce.PlayStation.HighLevel.GameEngine2D.Base.Vector2i(wi, hi));
-            sprite.Quad.S = info.TextureSizef.Divide(new Vector2((float)wn, (float)hn));
+            sprite.Quad.S = info.TextureSizef.Divide(new Vector2(wn, hn));
             sprite.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.TopLeft);
 
             spriteBaceDictionary.Add(name, sprite );
@@ -344,10 +344,10 @@ namespace JALRIVIA
         public static Vector4 Color(byte r, byte g, byte b, byte a = 0xff)
         {
             return new Vector4(
-                (float)r / 255.0f,
-                (float)g / 255.0f,
-                (float)b / 255.0f,
-                (float)a / 255.0f);
+                r / 255.0f,
+                g / 255.0f,
+                b / 255.0f,
+                a / 255.0f);
         }
 		
 		public Scene scene{get;set;}

@@ -260,7 +260,7 @@ namespace JALRIVIA
 
 			// The platform Y axis points up. The code uses 544-Y throughout so touches match the
 			// top-down image coordinates of a 544-high screen.
-			Vector2 allpos=((Node)Director.Instance.CurrentScene).Camera.GetTouchPos(0);
+			Vector2 allpos=Director.Instance.CurrentScene.Camera.GetTouchPos(0);
 
 			// gameMode values: -1 logo, 0 main menu, 1 play, 2 best score, 3 options, 4 help, 5
 			// pause.
@@ -371,7 +371,7 @@ namespace JALRIVIA
 		}
 		public void GameMenu()
 		{
-			Vector2 allpos=((Node)Director.Instance.CurrentScene).Camera.GetTouchPos(0);
+			Vector2 allpos=Director.Instance.CurrentScene.Camera.GetTouchPos(0);
 			// game_tt counts whole seconds 0..3 to show 3, 2, 1 and the start picture. At 4 the
 			// play logic below is enabled.
 			if (game_tt<4)
@@ -810,7 +810,7 @@ namespace JALRIVIA
 
 		public void MainMenu()
 		{
-			Vector2 allpos=((Node)Director.Instance.CurrentScene).Camera.GetTouchPos(0);
+			Vector2 allpos=Director.Instance.CurrentScene.Camera.GetTouchPos(0);
 
 			playi=1;
 			scorei=1;
