@@ -240,11 +240,10 @@ namespace JALRIVIA
         public void DrawImage(string name, float x, float y)
         {
 
-            Vector2 pos = new Vector2( x, y );
            
             // Converts from a top-left, y-down screen coordinate to the scene's bottom-up y, using
             // a screen height of 544; for example y = 100 places the sprite at scene y 444.
-            spriteBaceDictionary[name].Position = new Vector2(pos.X, 544.0f - pos.Y);
+            spriteBaceDictionary[name].Position = new Vector2(x, 544.0f - y);
 
             spriteBaceDictionary[name].Visible = true;
            
@@ -253,9 +252,8 @@ namespace JALRIVIA
 		public void DrawImage(string name, float x, float y, float sacle)
         {
 
-            Vector2 pos = new Vector2( x, y );
             
-            spriteBaceDictionary[name].Position = new Vector2(pos.X, 544.0f - pos.Y);
+            spriteBaceDictionary[name].Position = new Vector2(x, 544.0f - y);
 
             spriteBaceDictionary[name].Visible = true;
             spriteBaceDictionary[name].Scale = new Vector2( sacle, sacle );
@@ -298,8 +296,7 @@ namespace JALRIVIA
             bgm = new Bgm(path);
 
 
-            BgmPlayer player = bgm.CreatePlayer();
-            MusicDictionary[name] = player;
+            MusicDictionary[name] = bgm.CreatePlayer();
             MusicDictionary[name].Loop = true;
             MusicDictionary[name].Play();
             // Volume is set after Play, at half of the full 0 to 1 range.
@@ -331,8 +328,7 @@ namespace JALRIVIA
 
         public void ImageToScreen(string name, float x, float y)
         {
-            Vector2 pos = new Vector2(x, y);
-            spriteBaceDictionary[name].Position = new Vector2(pos.X, 544.0f - pos.Y);
+            spriteBaceDictionary[name].Position = new Vector2(x, 544.0f - y);
             spriteBaceDictionary[name].Visible = true;
             // AddChild runs on every call, so the sprite must already be detached, for example by
             // ImageClear, before this is called.

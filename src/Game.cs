@@ -966,14 +966,13 @@ namespace JALRIVIA
 
 		public void AddCell(float x,float y, int colori, int is_key)
 		{
-			int cellCount=cell.Count;
 			Cell ttxx=new Cell();
 			ttxx.x=x;
 			ttxx.y=y;
 			ttxx.colori=colori;
 			ttxx.is_key=is_key;
 			ttxx.kg=0;
-			ttxx.name="cell"+cellCount;
+			ttxx.name="cell"+cell.Count;
 			if (is_key == 1)
 			{
 				// Colours 1..16 map onto the 4x4 sheet as row (c-1)/4 and column (c-1)%4. For
@@ -989,17 +988,16 @@ namespace JALRIVIA
 		}
 		public void ChangeCell(int celli,int colori, int is_key, int kg)
 		{
-			int g=celli;
-			cell[g].is_key=is_key;
-			cell[g].colori=colori;
-			cell[g].kg=kg;
-			if (cell[g].is_key == 1)
+			cell[celli].is_key=is_key;
+			cell[celli].colori=colori;
+			cell[celli].kg=kg;
+			if (cell[celli].is_key == 1)
 			{
-				ChangeImage(key_pic, cell[g].name, 4, 4, (colori-1)/ 4, (colori-1) % 4);
+				ChangeImage(key_pic, cell[celli].name, 4, 4, (colori-1)/ 4, (colori-1) % 4);
 			}
 			else 
 			{
-				ChangeImage(lock_pic, cell[g].name, 4, 4, (colori-1)/ 4, (colori-1)%4);
+				ChangeImage(lock_pic, cell[celli].name, 4, 4, (colori-1)/ 4, (colori-1)%4);
 			}
 		}
 
@@ -1047,11 +1045,10 @@ namespace JALRIVIA
 		{
 			//先随机颜色
 			//再随机顺序
-			int i=0;
 			
 			// All cells are hidden first, so any cells beyond the current level stay hidden after
 			// the shuffle.
-			for (; i<cell.Count; i++)
+			for (int i=0; i<cell.Count; i++)
 			{
 				cell[i].kg=0;
 			}
@@ -1171,8 +1168,7 @@ namespace JALRIVIA
 				System.IO.FileStream stream=new System.IO.FileStream("/Documents/score.txt",System.IO.FileMode.Open,System.IO.FileAccess.Read);
 				System.IO.StreamReader sr=new System.IO.StreamReader(stream);
 				sr.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
-				string tttt=sr.ReadLine();
-				game_max_score=int.Parse(tttt);
+				game_max_score=int.Parse(sr.ReadLine());
 				sr.Close();
 				stream.Close();
 			}
