@@ -65,7 +65,7 @@ namespace JALRIVIA
 		public string mp3name;
 
 		public SoundManager soundManager;
-		public System.Threading.Thread SoundManager;
+		public System.Threading.Thread soundThread;
 		public string[] soundName;
 
 
@@ -74,9 +74,9 @@ namespace JALRIVIA
 			soundManager = new SoundManager("/Application/se/","/Application/bgm/");
 			// The sound manager's update loop runs on its own background thread, so it never keeps
 			// the process alive on exit.
-			SoundManager = new System.Threading.Thread(soundManager.update);
-			SoundManager.IsBackground = true;
-			SoundManager.Start();
+			soundThread = new System.Threading.Thread(soundManager.update);
+			soundThread.IsBackground = true;
+			soundThread.Start();
 
 			soundName = new string[10];
 			
@@ -249,14 +249,14 @@ namespace JALRIVIA
            
         }
 		
-		public void DrawImage(string name, float x, float y, float sacle)
+		public void DrawImage(string name, float x, float y, float scale)
         {
 
             
             spriteBaceDictionary[name].Position = new Vector2(x, 544.0f - y);
 
             spriteBaceDictionary[name].Visible = true;
-            spriteBaceDictionary[name].Scale = new Vector2( sacle, sacle );
+            spriteBaceDictionary[name].Scale = new Vector2( scale, scale );
         }
 		
 		

@@ -301,7 +301,7 @@ namespace JALRIVIA
 			if (gameMode == 2)
 			{
 				DrawImage("score_menu",0,0);
-				DrowChicken();
+				DrawChicken();
 				if (Input2.Touch00.Release)
 				{
 					if (IfInCircle(allpos.X, 544-allpos.Y, 611,473, 50)){PlaySE("sound0.wav",1);gameMode=0;}
@@ -316,7 +316,7 @@ namespace JALRIVIA
 			if (gameMode == 3)
 			{
 				DrawImage("option_menu",0,0);
-				DrowChicken();
+				DrawChicken();
 				if (Input2.Touch00.Release)
 				{
 					if (IfInCircle(allpos.X, 544-allpos.Y, 611,473, 50)){PlaySE("sound0.wav",1);gameMode=0;}
@@ -325,13 +325,13 @@ namespace JALRIVIA
 				{
 					if (IfInCircle(allpos.X, 544-allpos.Y, 611,473, 50)){DrawImage("back_s",499,432);}
 				}
-				DrowChicken();
+				DrawChicken();
             }
 
 			if (gameMode == 4)
 			{
 				DrawImage("help_menu"+help_menui,0,0);
-				DrowChicken();
+				DrawChicken();
 				
 				if (Input2.Touch00.Release)
 				{
@@ -340,16 +340,16 @@ namespace JALRIVIA
 					if (IfInCircle(allpos.X, 544-allpos.Y, 136,252, 50)&&help_menui>1){help_menui--;PlaySE("sound0.wav",1);}
 					if (IfInCircle(allpos.X, 544-allpos.Y, 820,252, 50)&&help_menui<6){help_menui++;PlaySE("sound0.wav",1);}
 				}
-				int jj1=1;
-				int jj2=1;
+				int lefti=1;
+				int righti=1;
 				if (Input2.Touch00.Down)
 				{
 					if (IfInCircle(allpos.X, 544-allpos.Y, 119,472, 50)){DrawImage("back_s",9,431);}
-					if (IfInCircle(allpos.X, 544-allpos.Y, 136,252, 50)&&help_menui>1){jj1=2;}
-					if (IfInCircle(allpos.X, 544-allpos.Y, 820,252, 50)&&help_menui<6){jj2=2;}
+					if (IfInCircle(allpos.X, 544-allpos.Y, 136,252, 50)&&help_menui>1){lefti=2;}
+					if (IfInCircle(allpos.X, 544-allpos.Y, 820,252, 50)&&help_menui<6){righti=2;}
 				}
-				if (help_menui>1)DrawImage("left"+jj1,110,200);
-				if (help_menui<6)DrawImage("right"+jj2,790,200);
+				if (help_menui>1)DrawImage("left"+lefti,110,200);
+				if (help_menui<6)DrawImage("right"+righti,790,200);
             }
 
 			if (gameMode == 5)
@@ -366,7 +366,7 @@ namespace JALRIVIA
 				}
 				DrawImage("pause_menu",0,0);
 				DrawImage("cover",0,520);
-				DrowChicken();
+				DrawChicken();
             }
 		}
 		public void GameMenu()
@@ -506,7 +506,7 @@ namespace JALRIVIA
 				//倒计时
 				if (game_tt==4)
 				{
-					// timestick is shared with DrowChicken's blink timer. That blink timer only
+					// timestick is shared with DrawChicken's blink timer. That blink timer only
 					// runs outside play mode, so during play it does not disturb the countdown.
 					if (timestick.Milliseconds() > 1000)
 					{
@@ -845,7 +845,7 @@ namespace JALRIVIA
 				if (IfInCircle(allpos.X, 544-allpos.Y, 700,430,90)){playi=1;scorei=1;opinioni=1;helpi=3;}
 			}
 
-			int j=1;
+			int contacti=1;
 			if (Input2.Touch00.Release)
 			{
 				if (IfInCircle(allpos.X, 544-allpos.Y, 865,250,50))
@@ -857,19 +857,19 @@ namespace JALRIVIA
 			}
 			if (Input2.Touch00.Down)
 			{
-				if (IfInCircle(allpos.X, 544-allpos.Y, 865,250,50)){j=2;}
+				if (IfInCircle(allpos.X, 544-allpos.Y, 865,250,50)){contacti=2;}
 			}
 
-			DrawImage("contact"+j,777,210);
+			DrawImage("contact"+contacti,777,210);
 			DrawImage("bg",0,0);
 			DrawImage("play"+playi,0,330);
 			DrawImage("score"+scorei,200,374);
 			DrawImage("opinion"+opinioni,394,342);
 			DrawImage("help"+helpi,596,327);
 			DrawImage("cover",0, 520);
-			DrowChicken();
+			DrawChicken();
 		}
-		public void DrowChicken()
+		public void DrawChicken()
 		{	
 			// Every 2 seconds the eyes run through frames 1..3 at 20 ms each, then wait again. The
 			// body does the same every 2.5 seconds at 50 ms per frame.
@@ -910,81 +910,81 @@ namespace JALRIVIA
 			DrawImage("eye"+eyei, 821,393);
 		}
 
-		public void AddChicken(int dd)
+		public void AddChicken(int direction)
 		{
 
 			// g_count is shared with AddEgg, so every sprite name created here is unique for the
 			// life of the game.
 			g_count++;
-			C_Chicken ttxx=new C_Chicken();
-			ttxx.name0="h_hchicken"+g_count;
-			ttxx.name1="l_lchicken"+g_count;
-			ttxx.name2="l_rchicken"+g_count;
-			ttxx.name3="r_lchicken"+g_count;
-			ttxx.name4="r_rchicken"+g_count;
-			ttxx.mode=0;
-			ttxx.stepi=0;
-			ttxx.touched=0;
-			ttxx.x=460;
-			ttxx.y=300;
-			ttxx.stick=0;
-			ttxx.d=dd;
+			C_Chicken chicken=new C_Chicken();
+			chicken.name0="h_hchicken"+g_count;
+			chicken.name1="l_lchicken"+g_count;
+			chicken.name2="l_rchicken"+g_count;
+			chicken.name3="r_lchicken"+g_count;
+			chicken.name4="r_rchicken"+g_count;
+			chicken.mode=0;
+			chicken.stepi=0;
+			chicken.touched=0;
+			chicken.x=460;
+			chicken.y=300;
+			chicken.stick=0;
+			chicken.d=direction;
 			
 			
-			LoadImage(spriteBaceDictionary["heart_pic"].TextureInfo,ttxx.name0);
-			LoadImage(spriteBaceDictionary["fly1_pic"].TextureInfo,ttxx.name1);
-			LoadImage(spriteBaceDictionary["fly2_pic"].TextureInfo,ttxx.name2);
+			LoadImage(spriteBaceDictionary["heart_pic"].TextureInfo,chicken.name0);
+			LoadImage(spriteBaceDictionary["fly1_pic"].TextureInfo,chicken.name1);
+			LoadImage(spriteBaceDictionary["fly2_pic"].TextureInfo,chicken.name2);
 
-			// dd 1 uses the walk1/walk2 frames and dd 0 uses walk3/walk4. The direction d uses the
-			// same values.
-			if (dd==1)
+			// direction 1 uses the walk1/walk2 frames and direction 0 uses walk3/walk4. The chicken's
+			// walking direction d keeps the same value.
+			if (direction==1)
 			{
-				LoadImage(spriteBaceDictionary["walk1_pic"].TextureInfo,ttxx.name3);
-				LoadImage(spriteBaceDictionary["walk2_pic"].TextureInfo,ttxx.name4);
+				LoadImage(spriteBaceDictionary["walk1_pic"].TextureInfo,chicken.name3);
+				LoadImage(spriteBaceDictionary["walk2_pic"].TextureInfo,chicken.name4);
 			}
-			if (dd==0)
+			if (direction==0)
 			{
-				LoadImage(spriteBaceDictionary["walk3_pic"].TextureInfo,ttxx.name3);
-				LoadImage(spriteBaceDictionary["walk4_pic"].TextureInfo,ttxx.name4);
+				LoadImage(spriteBaceDictionary["walk3_pic"].TextureInfo,chicken.name3);
+				LoadImage(spriteBaceDictionary["walk4_pic"].TextureInfo,chicken.name4);
 			}
-			l_chicken.Add(ttxx);
+			l_chicken.Add(chicken);
 		}
-		public void AddEgg(int dd)
+		public void AddEgg(int side)
 		{
 
 			g_count++;
-			C_Egg ttxx=new C_Egg();
-			ttxx.name="l_legg"+g_count;
+			C_Egg egg=new C_Egg();
+			egg.name="l_legg"+g_count;
 			// Eggs start above one of the two baskets, x 38 on the left or 883 on the right, at a
 			// fixed height.
-			if (dd==0)ttxx.x=38;
-			else ttxx.x=883;
-			ttxx.y=182;
-			LoadImage(spriteBaceDictionary["egg_pic"].TextureInfo,ttxx.name);
-			l_egg.Add(ttxx);
+			if (side==0)egg.x=38;
+			else egg.x=883;
+			egg.y=182;
+			LoadImage(spriteBaceDictionary["egg_pic"].TextureInfo,egg.name);
+			l_egg.Add(egg);
 		}
 
 		public void AddCell(float x,float y, int colori, int is_key)
 		{
-			Cell ttxx=new Cell();
-			ttxx.x=x;
-			ttxx.y=y;
-			ttxx.colori=colori;
-			ttxx.is_key=is_key;
-			ttxx.kg=0;
-			ttxx.name="cell"+cell.Count;
+			Cell newCell=new Cell();
+			newCell.x=x;
+			newCell.y=y;
+			newCell.colori=colori;
+			newCell.is_key=is_key;
+			newCell.kg=0;
+			newCell.name="cell"+cell.Count;
 			if (is_key == 1)
 			{
 				// Colours 1..16 map onto the 4x4 sheet as row (c-1)/4 and column (c-1)%4. For
 				// example, colour 6 maps to (1,1). A colour of 0 or above 16 falls outside the
 				// sheet.
-				LoadImage(key_pic, ttxx.name, 4, 4, (colori-1)/ 4, (colori-1) % 4);
+				LoadImage(key_pic, newCell.name, 4, 4, (colori-1)/ 4, (colori-1) % 4);
 			}
 			else 
 			{
-				LoadImage(lock_pic, ttxx.name, 4, 4, (colori-1)/ 4, (colori-1)%4);
+				LoadImage(lock_pic, newCell.name, 4, 4, (colori-1)/ 4, (colori-1)%4);
 			}
-			cell.Add(ttxx);
+			cell.Add(newCell);
 		}
 		public void ChangeCell(int celli,int colori, int is_key, int kg)
 		{
@@ -1021,7 +1021,7 @@ namespace JALRIVIA
 			}
 		}
 		//随机设置颜色
-		public void resetgame(ref int[] arr)
+		public void resetColors(ref int[] arr)
 		{
 			arrrandom(ref arr);
 			int k1 = 1;
@@ -1062,56 +1062,56 @@ namespace JALRIVIA
 				// 1..6.
 				cage_colori = rd.Next(1, 3);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list1);
+				resetColors(ref cell_list1);
 			}
 			if (cell_level == 2)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 5);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list2);
+				resetColors(ref cell_list2);
 			}
 			if (cell_level == 3)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 7);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list3);
+				resetColors(ref cell_list3);
 			}
 			if (cell_level == 4)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 9);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list4);
+				resetColors(ref cell_list4);
 			}
 			if (cell_level == 5)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 11);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list5);
+				resetColors(ref cell_list5);
 			}
 			if (cell_level == 6)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 13);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list6);
+				resetColors(ref cell_list6);
 			}
 			if (cell_level == 7)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 15);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list7);
+				resetColors(ref cell_list7);
 			}
 			if (cell_level == 8)
 			{
 				rd=new Random();
 				cage_colori = rd.Next(1, 17);
 				ChangeImage(cage_pic, "cage", 4, 4, (cage_colori-1)/4, (cage_colori-1)%4);
-				resetgame(ref cell_list8);
+				resetColors(ref cell_list8);
 			}
 		}
 		public void changeNum(String str,int num,int count,Texture2D texture)
